@@ -19,7 +19,7 @@ public abstract class PluginTest : IDisposable
     protected readonly FrontHost Host = new();
     protected readonly SailPlayServer SailPlay;
     protected readonly IPaymentType Cash, Card, SailPlayPoints, SailPlayDiscount;
-    protected readonly Product Soup, Tea;
+    protected readonly Product Soup, Tea, Bread;
     protected readonly SailPlayFrontPlugin Plugin;
 
     protected PluginTest()
@@ -33,13 +33,14 @@ public abstract class PluginTest : IDisposable
         SailPlayDiscount = Host.AddPaymentType(Consts.SailPlayDiscountSystemName, PaymentTypeKind.External, Consts.SailPlayDiscountSystemKey);
         Soup = Host.AddProduct("Soup", 300);
         Tea = Host.AddProduct("Tea", 100);
+        Bread = Host.AddProduct("Bread", 40);
         Plugin = new SailPlayFrontPlugin();
     }
 
     /// <summary>An open order with the guest checked in, as the check-in screen leaves it.</summary>
     protected IOrder OrderWithGuest()
     {
-        var order = Host.OpenOrder((Soup, 2), (Tea, 1));
+        var order = Host.OpenOrder((Soup, 2));
         var guest = PluginContext.UserClient.GetUserInfo(new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, GuestPhone)).Data;
         return order.SetCheckinData(CheckinData.Parse(guest));
     }

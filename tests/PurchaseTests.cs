@@ -28,7 +28,7 @@ public class PurchaseTests : PluginTest
     {
         var order = OrderWithGuest().SetPromocodeData("SUMMER");
         Host.AddPayment(order, SailPlayPoints, 100);
-        Host.AddPayment(order, Cash, 600);
+        Host.AddPayment(order, Cash, 500);
         Host.CloseOrder(order);
         Host.CloseOrder(order);
 
@@ -36,8 +36,8 @@ public class PurchaseTests : PluginTest
         Assert.Equal(GuestPhone, purchase.User.Phone);
         Assert.Equal(100, purchase.PointsSpent);
         Assert.Equal(new[] { "SUMMER" }, purchase.PromoCodes);
-        Assert.Equal(new[] { ("Soup", 2m, 600m), ("Tea", 1m, 100m) }, purchase.Cart.Select(p => (p.Name, p.Quantity, p.Price)));
-        Assert.Equal(500 - 100 + 30, purchase.User.Points);
+        Assert.Equal(("Soup", 2m, 600m), purchase.Cart.Select(p => (p.Name, p.Quantity, p.Price)).Single());
+        Assert.Equal(500 - 100 + 25, purchase.User.Points);
         Assert.Equal("Cash", purchase.Attributes.PaymentType);
         Assert.Equal("Common", purchase.Attributes.DeliveryType);
         Assert.Equal(500, purchase.Attributes.BeforeTotalPoints);
@@ -91,7 +91,7 @@ public class PurchaseTests : PluginTest
     [Fact]
     public void PromocodeOnTheOrderOpenOnScreenGoesThroughTheCurrentOrderEdit()
     {
-        IOrder order = Host.OpenOrder((Tea, 1));
+        var order = Host.OpenOrder((Tea, 1));
         Host.OrderOnScreen = order;
 
         order = order.SetPromocodeData("WINTER");

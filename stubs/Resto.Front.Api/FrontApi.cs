@@ -47,6 +47,8 @@ namespace Resto.Front.Api
     {
         void ChangeOrderIikoCard5Coupon(string coupon, IOrder order);
         void AddOrderExternalData(string key, string value, IOrder order);
+        void AddPayment(decimal sum, IPaymentType paymentType, IOrder order);
+        void AddOrderProductItem(decimal amount, IProduct product, IOrder order);
     }
 
     public interface INotificationService

@@ -53,13 +53,12 @@ namespace Resto.Front.Api
             return type;
         }
 
-        public Order OpenOrder(params (Product product, decimal amount)[] items) => AddOrder(new Order(), items);
+        public IOrder OpenOrder(params (Product product, decimal amount)[] items) => AddOrder(new Order(), items);
 
-        public Order OpenDeliveryOrder(OrderServiceType serviceType, params (Product product, decimal amount)[] items)
+        public IOrder OpenDeliveryOrder(OrderServiceType serviceType, params (Product product, decimal amount)[] items)
             => AddOrder(new DeliveryOrder { OrderType = new OrderType { OrderServiceType = serviceType } }, items);
 
-        public void AddPayment(IOrder order, IPaymentType type, decimal sum)
-            => Change(order, o => o.PaymentList.Add(new Payment { Type = type, Sum = sum }));
+        public void AddPayment(IOrder order, IPaymentType type, decimal sum) => Change(order, o => o.AddPayment(type, sum));
 
         public void CloseOrder(IOrder order)
         {
@@ -120,7 +119,7 @@ namespace Resto.Front.Api
             order.Number = _orders.Count + 1;
             order.OpenTime = DateTime.Now;
             foreach (var (product, amount) in items)
-                order.ItemList.Add(new OrderProductItem { Product = product, Amount = amount, ResultSum = product.Price * amount });
+                order.AddItem(product, amount);
             _orders.Add(order);
             return order;
         }
@@ -142,6 +141,10 @@ namespace Resto.Front.Api
             public void ChangeOrderIikoCard5Coupon(string coupon, IOrder order) => Changes.Add((order, o => o.IikoCard5Coupon = coupon));
 
             public void AddOrderExternalData(string key, string value, IOrder order) => Changes.Add((order, o => o.ExternalDataStore[key] = value));
+
+            public void AddPayment(decimal sum, IPaymentType paymentType, IOrder order) => Changes.Add((order, o => o.AddPayment(paymentType, sum)));
+
+            public void AddOrderProductItem(decimal amount, IProduct product, IOrder order) => Changes.Add((order, o => o.AddItem((Product)product, amount)));
         }
     }
 
@@ -158,9 +161,14 @@ namespace Resto.Front.Api
         public IUser Waiter { get; set; }
         public string IikoCard5Coupon { get; set; }
         public IReadOnlyDictionary<string, string> ExternalData => ExternalDataStore;
-        internal List<IOrderProductItem> ItemList { get; } = new();
-        internal List<IPayment> PaymentList { get; } = new();
         internal Dictionary<string, string> ExternalDataStore { get; } = new();
+        private List<IOrderProductItem> ItemList { get; } = new();
+        private List<IPayment> PaymentList { get; } = new();
+
+        internal void AddItem(Product product, decimal amount)
+            => ItemList.Add(new OrderProductItem { Product = product, Amount = amount, ResultSum = product.Price * amount });
+
+        internal void AddPayment(IPaymentType type, decimal sum) => PaymentList.Add(new Payment { Type = type, Sum = sum });
     }
 
     public class DeliveryOrder : Order, IDeliveryOrder

@@ -93,6 +93,76 @@ namespace Awesome.Iiko.SailPlayClients.ResponceContent
         public DateTime? BirthDate { get; set; }
         public int Points { get; set; }
     }
+
+    /// <summary>A product as SailPlay knows it: Sku is the iiko product id.</summary>
+    public class Product
+    {
+        public string Sku { get; set; }
+        public string Name { get; set; }
+    }
+
+    /// <summary>A marketing action: for the guests with Tag (all when null), on carts from MinCartSum.</summary>
+    public class MarketingAction
+    {
+        public string Description { get; set; }
+        public string Tag { get; set; }
+        public decimal MinCartSum { get; set; }
+        public decimal DiscountPercent { get; set; }
+        public Product Gift { get; set; }
+    }
+
+    public class PrivilegeItem
+    {
+        public string Description { get; set; }
+    }
+
+    public class OrderHistory
+    {
+        public string OrderNum { get; set; }
+        public DateTime Date { get; set; }
+        public decimal Price { get; set; }
+        public int Points { get; set; }
+    }
+
+    public class PointsHistory
+    {
+        public string Description { get; set; }
+        public DateTime Date { get; set; }
+        public int Points { get; set; }
+    }
+
+    public class UserTags : SailPlayData
+    {
+        public List<string> Tags { get; set; }
+    }
+
+    public class UserHistory : SailPlayData
+    {
+        public List<OrderHistory> Orders { get; set; }
+        public List<PointsHistory> Points { get; set; }
+    }
+
+    public class UserOffers : SailPlayData
+    {
+        public List<Product> FavoriteProducts { get; set; }
+        public List<Product> RecommendationProducts { get; set; }
+        public List<Product> BonusProducts { get; set; }
+        public List<MarketingAction> PersonalActions { get; set; }
+        public List<PrivilegeItem> Privileges { get; set; }
+    }
+
+    /// <summary>SailPlay's calculation of a cart: the gifts to add, the discount and the most points it may take.</summary>
+    public class MarketingActionsCalcResult : SailPlayData
+    {
+        public CalcCart Cart { get; set; }
+        public List<Product> Gifts { get; set; }
+    }
+
+    public class CalcCart
+    {
+        public decimal TotalDiscount { get; set; }
+        public int TotalDiscountPointsMaxForUser { get; set; }
+    }
 }
 
 namespace Awesome.Iiko.SailPlayClients.Interfaces
@@ -100,17 +170,30 @@ namespace Awesome.Iiko.SailPlayClients.Interfaces
     public interface IUserClient
     {
         SailPlayResponse<UserInfo> GetUserInfo(KeyValuePair<UserIdParam, object> user);
+        SailPlayResponse<UserInfo> CreateUser(Dictionary<UserIdParam, object> user);
+        SailPlayResponse<UserInfo> MergeUsers(KeyValuePair<FromUserParam, object> from, KeyValuePair<ToUserParam, object> to);
+        SailPlayResponse<SailPlayData> UpdateUser(KeyValuePair<UserIdParam, object> user, Dictionary<UpdateUserParam, object> data);
+        SailPlayResponse<UserTags> GetUserTags(KeyValuePair<UserIdParam, object> user);
+        SailPlayResponse<UserHistory> GetUserHistory(KeyValuePair<UserIdParam, object> user);
+        SailPlayResponse<UserOffers> GetUserOffers(KeyValuePair<UserIdParam, object> user);
     }
 
     public interface IPurchaseClient
     {
         SailPlayResponse<SailPlayData> CreatePurchase(Dictionary<CreatePurchaseParam, object> purchase, KeyValuePair<UserIdParam, object> user);
         SailPlayResponse<SailPlayData> DeletePurchase(string orderNum);
+        SailPlayResponse<MarketingActionsCalcResult> CalcMarketingActions(List<CartPosition> cart, KeyValuePair<UserIdParam, object> user, string[] promoCodes);
     }
 
-    public interface ISenderClient { }
+    public interface ISenderClient
+    {
+        SailPlayResponse<SailPlayData> SendSms(string phone, string text);
+    }
 
-    public interface IPromocodeClient { }
+    public interface IPromocodeClient
+    {
+        SailPlayResponse<SailPlayData> CheckPromocode(string promocode, string phone);
+    }
 }
 
 namespace Awesome.Iiko.SailPlayClients.Clients
@@ -142,6 +225,20 @@ namespace Awesome.Iiko.SailPlayClients.Clients
 
         public SailPlayResponse<UserInfo> GetUserInfo(KeyValuePair<UserIdParam, object> user)
             => Call(server => server.FindUser(user)?.Info() ?? SailPlayServer.Error<UserInfo>("User not found"));
+
+        public SailPlayResponse<UserInfo> CreateUser(Dictionary<UserIdParam, object> user) => Call(server => server.CreateUser(user));
+
+        public SailPlayResponse<UserInfo> MergeUsers(KeyValuePair<FromUserParam, object> from, KeyValuePair<ToUserParam, object> to)
+            => Call(server => server.MergeUsers(from.Value?.ToString(), to.Value?.ToString()));
+
+        public SailPlayResponse<SailPlayData> UpdateUser(KeyValuePair<UserIdParam, object> user, Dictionary<UpdateUserParam, object> data)
+            => Call(server => server.UpdateUser(user, data));
+
+        public SailPlayResponse<UserTags> GetUserTags(KeyValuePair<UserIdParam, object> user) => Call(server => server.GetUserTags(user));
+
+        public SailPlayResponse<UserHistory> GetUserHistory(KeyValuePair<UserIdParam, object> user) => Call(server => server.GetUserHistory(user));
+
+        public SailPlayResponse<UserOffers> GetUserOffers(KeyValuePair<UserIdParam, object> user) => Call(server => server.GetUserOffers(user));
     }
 
     public class PurchaseClient : SailPlayClient, IPurchaseClient
@@ -152,15 +249,22 @@ namespace Awesome.Iiko.SailPlayClients.Clients
             => Call(server => server.CreatePurchase(purchase, user));
 
         public SailPlayResponse<SailPlayData> DeletePurchase(string orderNum) => Call(server => server.DeletePurchase(orderNum));
+
+        public SailPlayResponse<MarketingActionsCalcResult> CalcMarketingActions(List<CartPosition> cart, KeyValuePair<UserIdParam, object> user, string[] promoCodes)
+            => Call(server => server.CalcMarketingActions(cart, user, promoCodes));
     }
 
     public class SenderClient : SailPlayClient, ISenderClient
     {
         public SenderClient(SailPlayConfig config) : base(config) { }
+
+        public SailPlayResponse<SailPlayData> SendSms(string phone, string text) => Call(server => server.SendSms(phone, text));
     }
 
     public class PromocodeClient : SailPlayClient, IPromocodeClient
     {
         public PromocodeClient(SailPlayConfig config) : base(config) { }
+
+        public SailPlayResponse<SailPlayData> CheckPromocode(string promocode, string phone) => Call(server => server.CheckPromocode(promocode, phone));
     }
 }
