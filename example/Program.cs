@@ -5,6 +5,7 @@ using System;
 using System.Linq;
 using Awesome.Iiko.SailPlayClients;
 using Resto.Front.Api;
+using Resto.Front.Api.Host;
 using Resto.Front.Api.Data.Payments;
 using SailPlayPlugin;
 using SailPlayPlugin.App;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Awesome.Iiko.SailPlayClients;
 using Awesome.Iiko.SailPlayClients.Params;
 using Resto.Front.Api;
+using Resto.Front.Api.Host;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Payments;
 using SailPlayPlugin;

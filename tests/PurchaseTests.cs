@@ -7,8 +7,9 @@ using PluginContext = SailPlayPlugin.App.PluginContext;
 public class PurchaseTests : PluginTest
 {
     [Fact]
-    public void StartHooksOrderCloseUntilDisposed()
+    public void StartHooksOrderCloseAndAddsTheButtonUntilDisposed()
     {
+        Assert.Equal(new[] { "SailPlay" }, Host.OrderScreenButtons);
         var order = Host.OpenOrder((Tea, 3));
         Host.AddPayment(order, Card, 300);
         Host.CloseOrder(order);
@@ -21,6 +22,7 @@ public class PurchaseTests : PluginTest
         Plugin.Dispose();
         Host.CloseOrder(Host.OpenOrder((Soup, 1)));
         Assert.Single(SailPlay.Purchases);
+        Assert.Empty(Host.OrderScreenButtons);
     }
 
     [Fact]

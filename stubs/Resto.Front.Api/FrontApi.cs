@@ -57,7 +57,11 @@ namespace Resto.Front.Api
         event Action<IOrder, OrderStatus> OrderChanged;
     }
 
-    public interface IPluginIntegrationService { }
+    public interface IPluginIntegrationService
+    {
+        /// <summary>A button on the order screen; disposing the result removes it.</summary>
+        IDisposable AddButtonOnOrderScreen(string caption, Action<(IOrder order, IOperationService operationService, IViewManager viewManager)> callback);
+    }
 }
 
 namespace Resto.Front.Api.Exceptions
@@ -149,5 +153,12 @@ namespace Resto.Front.Api.Data.Orders
 
 namespace Resto.Front.Api.UI
 {
-    public interface IViewManager { }
+    /// <summary>iikoFront's own dialogs over its screen.</summary>
+    public interface IViewManager
+    {
+        /// <summary>The on-screen keyboard: the text entered, or null when the cashier cancels.</summary>
+        string ShowKeyboard(string title, string initialText, int maxLength);
+
+        bool ShowYesNoPopup(string title, string message);
+    }
 }

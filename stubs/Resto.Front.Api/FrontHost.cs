@@ -12,13 +12,14 @@ using Resto.Front.Api.Data.Security;
 using Resto.Front.Api.Exceptions;
 using Resto.Front.Api.UI;
 
-namespace Resto.Front.Api
+namespace Resto.Front.Api.Host
 {
     public class FrontHost : IOperationService, INotificationService, IPluginIntegrationService
     {
         private readonly List<Order> _orders = new();
         private readonly List<IPaymentType> _paymentTypes = new();
         private readonly List<Product> _products = new();
+        private readonly List<string> _orderScreenButtons = new();
         private bool _editingOrderOnScreen;
 
         /// <summary>The host sets up the SDK's context, as iikoFront does before it loads a plugin.</summary>
@@ -38,6 +39,9 @@ namespace Resto.Front.Api
         public IOrder OrderOnScreen { get; set; }
 
         public IViewManager ViewManager { get; set; }
+
+        /// <summary>The captions of the buttons that plugins put on the order screen.</summary>
+        public IReadOnlyList<string> OrderScreenButtons => _orderScreenButtons;
 
         public Product AddProduct(string name, decimal price, bool isActive = true)
         {
@@ -110,6 +114,12 @@ namespace Resto.Front.Api
             return true;
         }
 
+        public IDisposable AddButtonOnOrderScreen(string caption, Action<(IOrder order, IOperationService operationService, IViewManager viewManager)> callback)
+        {
+            _orderScreenButtons.Add(caption);
+            return new Removal(() => _orderScreenButtons.Remove(caption));
+        }
+
         public void AddErrorMessage(string message) => Messages.Add(message);
 
         public void AddNotificationMessage(string message) => Messages.Add(message);
@@ -133,6 +143,15 @@ namespace Resto.Front.Api
         }
 
         private class Credentials : ICredentials { }
+
+        private class Removal : IDisposable
+        {
+            private readonly Action _remove;
+
+            public Removal(Action remove) => _remove = remove;
+
+            public void Dispose() => _remove();
+        }
 
         private class EditSession : IEditSession
         {

@@ -7,7 +7,6 @@ using SailPlayPlugin.App.Extensions;
 using SailPlayPlugin.App.Extensions.Order;
 using SailPlayPlugin.App.Helpers;
 using SailPlayPlugin.App.Models;
-using SailPlayPlugin.App.ValidationException;
 using SailPlayPlugin.App.Validators;
 using SailPlayPlugin.App.Wpf.Base;
 using Resto.Front.Api;

@@ -3,9 +3,11 @@ using System.IO;
 using Ninject;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.UI;
 using SailPlayPlugin.App.DependencyInjection.Controllers;
 using SailPlayPlugin.App.DependencyInjection.Modules;
 using SailPlayPlugin.App.Extensions.Order;
+using SailPlayPlugin.App.Wpf.Views;
 using Serilog;
 using Serilog.Events;
 
@@ -18,6 +20,7 @@ namespace SailPlayPlugin.App
     {
         private readonly NinjectController _controller;
         private readonly INotificationService _notifications;
+        private readonly IDisposable _button;
 
         public SailPlayFrontPlugin()
         {
@@ -30,6 +33,7 @@ namespace SailPlayPlugin.App
                 .CreateLogger();
             _notifications = _controller.Kernel.Get<INotificationService>();
             _notifications.OrderChanged += OnOrderChanged;
+            _button = _controller.Kernel.Get<IPluginIntegrationService>().AddButtonOnOrderScreen("SailPlay", ShowActionSelector);
             Log.Information("SailPlay plugin started");
         }
 
@@ -46,8 +50,13 @@ namespace SailPlayPlugin.App
             }
         }
 
+        private static void ShowActionSelector((IOrder order, IOperationService operationService, IViewManager viewManager) context)
+            => PluginContext.ViewSession.ShowView(() => ActionSelectorView.Generator(context.order.Id, context.viewManager, context.operationService,
+                ex => Log.Information(ex, "SailPlay window of order {OrderId} closed: {ErrorMessage}", context.order.Id, ex.Message)));
+
         public void Dispose()
         {
+            _button.Dispose();
             _notifications.OrderChanged -= OnOrderChanged;
             _controller.Dispose();
             PluginContext.Kernel = null;

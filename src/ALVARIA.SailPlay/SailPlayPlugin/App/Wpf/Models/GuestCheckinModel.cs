@@ -7,7 +7,6 @@ using SailPlayPlugin.App.Extensions.Order;
 using SailPlayPlugin.App.Helpers;
 using SailPlayPlugin.App.Models;
 using SailPlayPlugin.App.Wpf.Base;
-using SailPlayPlugin.App.Wpf.Keyboards;
 using SailPlayPlugin.App.Wpf.Views;
 using System;
 
@@ -198,7 +197,10 @@ namespace SailPlayPlugin.App.Wpf.Models
                 order.SetCheckinData(CheckinData.Parse(userInfo), _operationService);
             }
             else
+            {
                 _operationService.AddErrorMessage(CultureHelper.GetCultureString("string_you_must_enter_phone_or_card_number"));
+                return;
+            }
             PluginContext.ViewSession.ShowView(() => OrderGuestInfoView.Generator(_orderId, _viewManager, _operationService, _onError));
         }
     }

@@ -2,7 +2,6 @@ using Awesome.Iiko.SailPlayClients.Models;
 using Awesome.Iiko.SailPlayClients.Params;
 using Resto.Front.Api;
 using Ninject;
-using Awesome.Iiko.Worker;
 using Serilog;
 using System;
 using Resto.Front.Api.UI;

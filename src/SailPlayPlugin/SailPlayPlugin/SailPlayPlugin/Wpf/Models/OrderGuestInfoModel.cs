@@ -359,6 +359,8 @@ namespace SailPlayPlugin.App.Wpf.Models
 					var j = (count - i) > 7 ? 7 : count - i;
 					var view = _ordersHistoryList?.GetRange(i, j) ?? Enumerable.Empty<OrderHistory>().ToList();
 					OrdersHistoryView = new ObservableCollection<OrderHistory>(view);
+					OnPropertyChanged("IsFirstOrdersHistoryView");
+					OnPropertyChanged("IsLastOrdersHistoryView");
 				}
 				catch (ArgumentOutOfRangeException)
 				{
@@ -418,6 +420,8 @@ namespace SailPlayPlugin.App.Wpf.Models
 					var j = (count - i) > 7 ? 7 : count - i;
 					var view = _pointsHistoryList?.GetRange(i, j) ?? Enumerable.Empty<PointsHistory>().ToList();
 					PointsHistoryView = new ObservableCollection<PointsHistory>(view);
+					OnPropertyChanged("IsFirstPointsHistoryView");
+					OnPropertyChanged("IsLastPointsHistoryView");
 				}
 				catch (ArgumentOutOfRangeException)
 				{
