@@ -244,24 +244,18 @@ namespace Awesome.Iiko.SailPlayClients
             return Ok;
         }
 
-        public class User
+        public class User : UserInfo
         {
-            public string Phone { get; set; }
-            public string CardNumber { get; set; }
-            public string FirstName { get; set; }
-            public string LastName { get; set; }
-            public string MiddleName { get; set; }
-            public Gender Sex { get; set; }
-            public DateTime? BirthDate { get; set; }
-            public int Points { get; set; }
             public List<string> Tags { get; } = new();
             public List<PrivilegeItem> Privileges { get; } = new();
 
-            internal UserInfo Info() => new()
+            /// <summary>The user's data as the server answers it: a copy.</summary>
+            internal UserInfo Info()
             {
-                Status = ResponceStatus.Success, Phone = Phone, CardNumber = CardNumber, FirstName = FirstName,
-                LastName = LastName, MiddleName = MiddleName, Sex = Sex, BirthDate = BirthDate, Points = Points,
-            };
+                var info = (UserInfo)MemberwiseClone();
+                info.Status = ResponceStatus.Success;
+                return info;
+            }
         }
 
         public class Purchase
