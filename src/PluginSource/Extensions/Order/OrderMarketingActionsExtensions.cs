@@ -19,6 +19,7 @@ namespace SailPlayPlugin.App.Extensions.Order
         public static IOrder MarketingActionCalc(this IOrder order, IOperationService operationService = null)
         {
             MarketingActionsCalcResult data = null;
+            Exception error = null;
             try
             {
                 var user = order.GetCheckinData()?.GetUserId() ?? default;
@@ -26,12 +27,12 @@ namespace SailPlayPlugin.App.Extensions.Order
             }
             catch (Exception ex)
             {
-                Log.Error(ex, "SailPlay's calculation of order {OrderNum}:{OrderId} failed: {ErrorMessage}", order.Number, order.Id, ex.Message);
+                error = ex;
             }
 
             var failed = data?.Status != ResponceStatus.Success;
             if (failed)
-                Log.Warning("SailPlay did not calculate order {OrderNum}:{OrderId}: {ErrorMessage}", order.Number, order.Id, data?.Message);
+                Log.Error(error, "SailPlay did not calculate order {OrderNum}:{OrderId}: {ErrorMessage}", order.Number, order.Id, error?.Message ?? data?.Message ?? "no answer");
             return order.SetExternalData(CalcDataKey, failed ? null : data, operationService)
                 .SetExternalData(TimeoutKey, failed, operationService);
         }
