@@ -17,8 +17,12 @@ namespace SailPlayPlugin.App.Helpers
         /// </summary>
         internal static T ShowOver<T>(Window window, Func<T> showDialog)
         {
-            var topmost = window.Dispatcher.Invoke(() => window.Topmost);
-            window.Dispatcher.Invoke(() => window.Topmost = false);
+            var topmost = window.Dispatcher.Invoke(() =>
+            {
+                var wasTopmost = window.Topmost;
+                window.Topmost = false;
+                return wasTopmost;
+            });
             try
             {
                 return showDialog();
