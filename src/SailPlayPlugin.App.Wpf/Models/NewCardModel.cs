@@ -227,7 +227,7 @@ namespace SailPlayPlugin.App.Wpf.Models
                     order.SetCheckinData(CheckinData.Parse(user), _operationService);
                 }
 
-                if (!string.IsNullOrWhiteSpace(user.FirstName) && !string.IsNullOrWhiteSpace(user.LastName) &&
+                if (_orderId.HasValue && !string.IsNullOrWhiteSpace(user.FirstName) && !string.IsNullOrWhiteSpace(user.LastName) &&
                     !string.IsNullOrWhiteSpace(user.MiddleName))
                     PluginContext.ViewSession.ShowView(() => Views.OrderGuestInfoView.Generator(_orderId.Value, _viewManager, _operationService, _onError));
                 else
