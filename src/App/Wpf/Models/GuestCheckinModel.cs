@@ -178,13 +178,13 @@ namespace SailPlayPlugin.App.Wpf.Models
             var order = _operationService.GetOrderById(_orderId);
             if(!string.IsNullOrWhiteSpace(Phone))
             {
-                var pointBalance = PluginContext.UserClient.GetUserInfo(new(Awesome.Iiko.SailPlayClients.Params.UserIdParam.Phone, Phone)).Data;
-                if (pointBalance is null || pointBalance.Status != Awesome.Iiko.SailPlayClients.Enums.ResponseState.Success)
+                var userInfo = PluginContext.UserClient.GetUserInfo(new(Awesome.Iiko.SailPlayClients.Params.UserIdParam.Phone, Phone)).Data;
+                if (userInfo is null || userInfo.Status != Awesome.Iiko.SailPlayClients.Enums.ResponseState.Success)
                 {
                     _operationService.AddErrorMessage(string.Format(CultureHelper.GetCultureString("string_failed_get_user_phone_number_info"), Phone));
                     return;
                 }
-                order.SetCheckinData(CheckinData.Parse(pointBalance, PluginContext.Config.IsEnabledPhoneCheckinSmsVerefication), _operationService);
+                order.SetCheckinData(CheckinData.Parse(userInfo, PluginContext.Config.IsEnabledPhoneCheckinSmsVerefication), _operationService);
             }
             else if (!string.IsNullOrWhiteSpace(CardNumber))
             {

@@ -220,13 +220,13 @@ namespace SailPlayPlugin.App.Wpf.Models
                 else
                 {
                     var order = _operationService.GetOrderById(_orderId.Value);
-                    var pointBalance = PluginContext.UserClient.GetUserInfo(new(Awesome.Iiko.SailPlayClients.Params.UserIdParam.Phone, _phone)).Data;
-                    if (pointBalance is null || pointBalance.Status != Awesome.Iiko.SailPlayClients.Enums.ResponseState.Success)
+                    var userInfo = PluginContext.UserClient.GetUserInfo(new(Awesome.Iiko.SailPlayClients.Params.UserIdParam.Phone, _phone)).Data;
+                    if (userInfo is null || userInfo.Status != Awesome.Iiko.SailPlayClients.Enums.ResponseState.Success)
                     {
                         _operationService.AddErrorMessage(CultureHelper.GetCultureString("string_failed_to_save_user_data"));
                         return;
                     }
-                    order.SetCheckinData(CheckinData.Parse(pointBalance), _operationService);
+                    order.SetCheckinData(CheckinData.Parse(userInfo), _operationService);
                     PluginContext.ViewSession.ShowView(() => OrderGuestInfoView.Generator(_orderId.Value, _viewManager, _operationService, _onError));
                 }
             }
