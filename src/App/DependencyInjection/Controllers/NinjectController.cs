@@ -9,9 +9,9 @@ namespace SailPlayPlugin.App.DependencyInjection.Controllers
         public IKernel Kernel { get; private set; }
         private readonly NinjectModule Module;
 
-        public NinjectController(NinjectModule modul)
+        public NinjectController(NinjectModule module)
         {
-            Module = modul;
+            Module = module;
             ResetModule();
         }
 

@@ -29,7 +29,7 @@ namespace SailPlayPlugin.App.Extensions.Order
 
                 var purchaseClient = PluginContext.PurchaseClient;
 
-                var responce = checkinData != null ?
+                var response = checkinData != null ?
                     purchaseClient.CreatePurchase(new Dictionary<CreatePurchaseParam, object>()
                     {
                         { CreatePurchaseParam.OrderNum, order.GetSailPlayOrderNum() },
@@ -50,7 +50,7 @@ namespace SailPlayPlugin.App.Extensions.Order
                         { CreatePurchaseParam.Attributes, orderAttributes},
                     }, default);
 
-                if (responce?.Data?.Status is ResponceStatus.Success)
+                if (response?.Data?.Status is ResponceStatus.Success)
                 {
                     order.AsSended();
                 }

@@ -70,7 +70,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 			get => _favoriteProductCollection;
 			set
 			{
-				var check = GetValideFavoriteProductCollection(value);
+				var check = GetValidFavoriteProductCollection(value);
 				if (check != _favoriteProductCollection)
 				{
 					_favoriteProductCollection = check;
@@ -85,7 +85,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 			get => _recommendationProductCollection;
 			set
 			{
-				var check = GetValideRecommendationProductCollection(value);
+				var check = GetValidRecommendationProductCollection(value);
 				if (check != _recommendationProductCollection)
 				{
 					_recommendationProductCollection = check;
@@ -100,7 +100,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 			get => _bonusProductCollection;
 			set
 			{
-				var check = GetValideRecommendationProductCollection(value);
+				var check = GetValidRecommendationProductCollection(value);
 				if (check != _bonusProductCollection)
 				{
 					_bonusProductCollection = check;
@@ -115,7 +115,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 			get => _personalActionCollection;
 			set
 			{
-				var check = GetValidePersonalActionCollection(value);
+				var check = GetValidPersonalActionCollection(value);
 				if (check != _personalActionCollection)
 				{
 					_personalActionCollection = check;
@@ -618,12 +618,12 @@ namespace SailPlayPlugin.App.Wpf.Models
 						{
 							ViewModel.Window.WindowState = WindowState.Minimized;
 						});
-						var isSmsCorret = false;
+						var isSmsCorrect = false;
 						SmsKeyboardView.Generator(Phone, _viewManager, (isCorrect) => 
 						{
-							isSmsCorret = isCorrect;
+							isSmsCorrect = isCorrect;
 						}).ShowDialog();
-						if (!isSmsCorret)
+						if (!isSmsCorrect)
 						{
 							OperationService.AddErrorMessage(CultureHelper.GetCultureString("string_sms_code_was_not_confirmed_for_payment_you_need_to_confirm"));
 							return;
@@ -911,16 +911,16 @@ namespace SailPlayPlugin.App.Wpf.Models
 			});
 		}
 
-		private ObservableCollection<Product> GetValideFavoriteProductCollection(ObservableCollection<Product> collection)
-			=> GetValideCollection(collection, 3, () => new Product { Name = null });
+		private ObservableCollection<Product> GetValidFavoriteProductCollection(ObservableCollection<Product> collection)
+			=> GetValidCollection(collection, 3, () => new Product { Name = null });
 
-		private ObservableCollection<Product> GetValideRecommendationProductCollection(ObservableCollection<Product> collection)
-			=> GetValideCollection(collection, 3, () => new Product { Name = null });
+		private ObservableCollection<Product> GetValidRecommendationProductCollection(ObservableCollection<Product> collection)
+			=> GetValidCollection(collection, 3, () => new Product { Name = null });
 
-		private ObservableCollection<MarketingAction> GetValidePersonalActionCollection(ObservableCollection<MarketingAction> collection)
-			=> GetValideCollection(collection, 3, () => new MarketingAction { Description = null });
+		private ObservableCollection<MarketingAction> GetValidPersonalActionCollection(ObservableCollection<MarketingAction> collection)
+			=> GetValidCollection(collection, 3, () => new MarketingAction { Description = null });
 
-		private ObservableCollection<T> GetValideCollection<T>(ObservableCollection<T> collection, int maxCount, Func<T> emtpyItemGenerator)
+		private ObservableCollection<T> GetValidCollection<T>(ObservableCollection<T> collection, int maxCount, Func<T> emptyItemGenerator)
 		{
 			try
 			{
@@ -930,7 +930,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 					var result = new ObservableCollection<T>(collection);
 					for (int i = 0; i < maxCount - (collection.Count); i++)
 					{
-						result.Add(emtpyItemGenerator.Invoke());
+						result.Add(emptyItemGenerator.Invoke());
 					}
 					return result;
 				}
