@@ -17,7 +17,7 @@ namespace SailPlayPlugin.App.DependencyInjection.Modules
         public override void Load()
         {
             Bind<ILog>().ToMethod(context => Resto.Front.Api.PluginContext.Log);
-            Bind<Resto.Front.Api.Data.Security.ICredentials>().ToMethod(context => Resto.Front.Api.PluginContext.Operations.AuthenticateByPin($"{Consts.IikoUserPin}"));
+            Bind<Resto.Front.Api.Data.Security.ICredentials>().ToMethod(context => Resto.Front.Api.PluginContext.Operations.AuthenticateByPin(Consts.IikoUserPin));
             Bind<IServiceProvider>().ToMethod(context => Resto.Front.Api.PluginContext.Services);
             Bind<IOperationService>().ToMethod(context => Resto.Front.Api.PluginContext.Operations);
             Bind<INotificationService>().ToMethod(context => Resto.Front.Api.PluginContext.Notifications);

@@ -15,7 +15,7 @@ namespace SailPlayPlugin.App.Extensions.Order
             {
                 if (string.IsNullOrWhiteSpace(promocode))
                 {
-                    Log.Information($"Empty promo code was not added as an IikoCard coupon");
+                    Log.Information("Empty promo code was not added as an IikoCard coupon");
                 }
                 else
                 {

@@ -5,7 +5,6 @@ using Serilog;
 using System;
 using System.Linq;
 using Resto.Front.Api.Data.Payments;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace SailPlayPlugin.App.Extensions.Order
 {
@@ -105,8 +104,7 @@ namespace SailPlayPlugin.App.Extensions.Order
                 switch (paymentTypes?.Count() ?? 0)
                 {
                     case 1:
-                        var type = paymentTypes.First();
-                        return type.ToString();
+                        return paymentTypes.First().ToString();
                     case 0:
                         return "None";
                     default:

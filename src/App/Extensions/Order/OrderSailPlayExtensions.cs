@@ -5,7 +5,6 @@ using Serilog;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace SailPlayPlugin.App.Extensions.Order
 {
@@ -39,7 +38,7 @@ namespace SailPlayPlugin.App.Extensions.Order
                         { CreatePurchaseParam.LoyaltyAction, 1 }, // См. документацию к API SailPlay
                         { CreatePurchaseParam.Attributes, orderAttributes},
                     },
-                       new KeyValuePair<Awesome.Iiko.SailPlayClients.Params.UserIdParam, object>(Awesome.Iiko.SailPlayClients.Params.UserIdParam.Phone, checkinData.UserPhone))
+                       new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, checkinData.UserPhone))
                     :purchaseClient.CreatePurchase(new Dictionary<CreatePurchaseParam, object>()
                     {
                         { CreatePurchaseParam.OrderNum, order.GetSailPlayOrderNum() },

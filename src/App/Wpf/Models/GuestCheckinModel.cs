@@ -1,3 +1,5 @@
+using Awesome.Iiko.SailPlayClients.Enums;
+using Awesome.Iiko.SailPlayClients.Params;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.UI;
@@ -178,8 +180,8 @@ namespace SailPlayPlugin.App.Wpf.Models
             var order = _operationService.GetOrderById(_orderId);
             if(!string.IsNullOrWhiteSpace(Phone))
             {
-                var userInfo = PluginContext.UserClient.GetUserInfo(new(Awesome.Iiko.SailPlayClients.Params.UserIdParam.Phone, Phone)).Data;
-                if (userInfo is null || userInfo.Status != Awesome.Iiko.SailPlayClients.Enums.ResponseState.Success)
+                var userInfo = PluginContext.UserClient.GetUserInfo(new(UserIdParam.Phone, Phone)).Data;
+                if (userInfo is null || userInfo.Status != ResponseState.Success)
                 {
                     _operationService.AddErrorMessage(string.Format(CultureHelper.GetCultureString("string_failed_get_user_phone_number_info"), Phone));
                     return;
@@ -188,8 +190,8 @@ namespace SailPlayPlugin.App.Wpf.Models
             }
             else if (!string.IsNullOrWhiteSpace(CardNumber))
             {
-                var userInfo = PluginContext.UserClient.GetUserInfo(new(Awesome.Iiko.SailPlayClients.Params.UserIdParam.CardNumber, CardNumber)).Data;
-                if (userInfo is null || userInfo.Status != Awesome.Iiko.SailPlayClients.Enums.ResponseState.Success)
+                var userInfo = PluginContext.UserClient.GetUserInfo(new(UserIdParam.CardNumber, CardNumber)).Data;
+                if (userInfo is null || userInfo.Status != ResponseState.Success)
                 {
                     _operationService.AddErrorMessage(string.Format(CultureHelper.GetCultureString("string_failed_get_user_card_number_info"), CardNumber));
                     return;

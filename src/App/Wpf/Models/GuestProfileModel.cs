@@ -220,8 +220,8 @@ namespace SailPlayPlugin.App.Wpf.Models
                 else
                 {
                     var order = _operationService.GetOrderById(_orderId.Value);
-                    var userInfo = PluginContext.UserClient.GetUserInfo(new(Awesome.Iiko.SailPlayClients.Params.UserIdParam.Phone, _phone)).Data;
-                    if (userInfo is null || userInfo.Status != Awesome.Iiko.SailPlayClients.Enums.ResponseState.Success)
+                    var userInfo = PluginContext.UserClient.GetUserInfo(new(UserIdParam.Phone, _phone)).Data;
+                    if (userInfo is null || userInfo.Status != ResponseState.Success)
                     {
                         _operationService.AddErrorMessage(CultureHelper.GetCultureString("string_failed_to_save_user_data"));
                         return;
@@ -239,7 +239,7 @@ namespace SailPlayPlugin.App.Wpf.Models
         private void LoadUserInfo()
         {
             var userInfo = PluginContext.UserClient.GetUserInfo(new(UserIdParam.Phone, this._phone)).Data;
-            if(userInfo is null || userInfo.Status != Awesome.Iiko.SailPlayClients.Enums.ResponseState.Success)
+            if(userInfo is null || userInfo.Status != ResponseState.Success)
             {
                 _operationService.AddErrorMessage(string.Format(CultureHelper.GetCultureString("string_failed_to_get_information_about_user_number"), _phone));
                 return;

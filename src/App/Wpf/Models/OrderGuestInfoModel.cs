@@ -147,7 +147,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 				try
 				{
 					var count = _ordersHistoryList?.Count ?? 0;
-					return OrdersHistoryIndexView < (int)(count / 7);
+					return OrdersHistoryIndexView < count / 7;
 				}
 				catch (Exception ex)
 				{
@@ -179,7 +179,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 				try
 				{
 					var count = _pointsHistoryList?.Count ?? 0;
-					return PointsHistoryIndexView < (int)(count / 7);
+					return PointsHistoryIndexView < count / 7;
 				}
 				catch (Exception ex)
 				{
@@ -580,8 +580,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 		{
 			try
 			{
-				var windowGenerator = new Func<System.Windows.Window>(() => ActionSelectorView.Generator(OrderId, _viewManager, OperationService, _onError));
-				PluginContext.ViewSession.ShowView(windowGenerator);
+				PluginContext.ViewSession.ShowView(() => ActionSelectorView.Generator(OrderId, _viewManager, OperationService, _onError));
 			}
 			catch (Exception ex)
 			{
