@@ -40,7 +40,7 @@ namespace SailPlayPlugin.App.Extensions.Order
             }
             catch (Exception ex)
             {
-                Log.Error(ex, "An error occurred while attempting to determine the value of the NotDiscount attribute: {ErrorMessage}", ex.Message);
+                Log.Error(ex, "An error occurred while attempting to determine the value of the Timeout attribute: {ErrorMessage}", ex.Message);
             }
             return timeoutValue;
         }

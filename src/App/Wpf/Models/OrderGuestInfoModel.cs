@@ -937,7 +937,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 			}
 			catch(Exception ex)
 			{
-				Log.Error(ex, "An error occurred while generating the correct collection for preferences: {Error Message}", ex.Message);
+				Log.Error(ex, "An error occurred while generating the correct collection for preferences: {ErrorMessage}", ex.Message);
 				return new ObservableCollection<T>();
 			}
 		}
